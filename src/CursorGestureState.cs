@@ -1,0 +1,9 @@
+/// <summary>
+/// Cursor input states.
+/// </summary>
+public enum CursorGestureState
+{
+	None,
+	Gesture,
+	Still
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class HeadSetDef {
+    public Morpher morpher;
+    public JawManager jaw;
+    public EyeController eye;
+}

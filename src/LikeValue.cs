@@ -1,0 +1,8 @@
+/// <summary>
+/// Values for user feedback.
+/// </summary>
+public enum LikeValue
+{
+	dislike,
+	like
+}
