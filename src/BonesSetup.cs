@@ -126,11 +126,24 @@ public class BonesSetup : MonoBehaviour
 			torsoRP.targetAxis = TorsoRotationPropagation.AxisList.y;
 		}
 
+		AddIk(maoEsquerda, leftMode);
+		AddIk(maoDireita, rightMode);
+
 		// Shoulders move in mirrored directions, so one shoulderAdjust value widens or narrows
 		// both sides together.
 		maoDireita.upperArm.parent.Translate(shoulderAdjust);
 		maoEsquerda.upperArm.parent.Translate(-shoulderAdjust);
 
+	}
+
+	void AddIk(Mao mao, newIkLimbCs.Mode mode) {
+		newIkLimbCs ik = mao.controller.gameObject.AddComponent<newIkLimbCs>();
+		ik.upperArm = mao.upperArm;
+		ik.forearm = mao.foreArm;
+		ik.hand = mao.hand;
+		ik.target = mao.target;
+		ik.elbowTarget = mao.cotovelo;
+		ik.mode = mode;
 	}
 
 	void LateUpdate () {

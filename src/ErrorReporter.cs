@@ -15,6 +15,7 @@ public class ErrorReporter : MonoBehaviour {
 
 	public static void Create(string className, string methodName, string message, string url) {
 		if(DisableReports) return;
+		URL = url + URL_End;
 		// Class, method and message are hashed together as the dedup key; ASCII encoding turns
 		// non-ASCII characters into the same byte.
 		string md5 = CalculateMD5Hash(className + methodName + message);
@@ -84,7 +85,6 @@ public class ErrorReporter : MonoBehaviour {
 			form.AddField(kvp.Key, kvp.Value);
 			msg += kvp.Key+": "+kvp.Value+ System.Environment.NewLine + System.Environment.NewLine;
 		}
-		// Posts to the static URL field, which nothing here assigns.
 		WWW w = new WWW(URL, form);
 		yield return w;
 		// A failed request is recorded in the response field only and is not retried.

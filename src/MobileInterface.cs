@@ -80,6 +80,7 @@ public class MobileInterface : MonoBehaviour {
     }
 
     public void SetStates(string states) {
+        UnityEngine.Object.FindObjectOfType<StateController>().ProcessFile(states);
     }
 
     public void SetBundleVersion(string version) {

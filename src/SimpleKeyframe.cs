@@ -23,7 +23,7 @@ public class SimpleKeyframe  {
 	/// </summary>
 	protected float GetLerp(float lerp)
 	{
-		if(tween == Interpolation.linear)
+		if(tween == Interpolation.Linear)
 							return lerp;
 		float p0;
 		float p1;

@@ -79,7 +79,7 @@ var json = (Resources.Load("states") as TextAsset).text;
 ProcessFile(json);
 }
 
-void ProcessFile(string stateFileContent) {
+public void ProcessFile(string stateFileContent) {
 dictionary = new Dictionary<string, State>();
 var array = SimpleJSON.JSON.Parse(stateFileContent).AsArray;
 foreach (JSONNode node in array) {
