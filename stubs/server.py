@@ -24,6 +24,8 @@ def sign(word):
 
 
 class Handler(BaseHTTPRequestHandler):
+    protocol_version = "HTTP/1.1"
+
     def answer(self, status, body, content_type="text/xml; charset=utf-8"):
         data = body.encode("utf-8")
         self.send_response(status)

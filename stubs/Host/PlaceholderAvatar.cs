@@ -12,6 +12,7 @@ public static class PlaceholderAvatar
 		avatar.SetActive(false);
 		Transform root = avatar.transform;
 
+		Bone("Pelvis", root, 0f, 0.95f, 0f);
 		Transform spine = Bone("BipTguy5 Spine", root, 0f, 1f, 0f);
 		Transform torso = Bone("Torso", spine, 0f, 0.15f, 0f);
 		Transform neckBase = Bone("Neck Base", torso, 0f, 0.3f, 0f);

@@ -199,6 +199,7 @@ namespace UnityEngine
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
 		{
 			Vector3 f = forward.normalized;
+			if (Vector3.Cross(upwards, f).sqrMagnitude < 1e-10f) return FromToRotation(Vector3.forward, f);
 			Vector3 r = Vector3.Cross(upwards, f).normalized;
 			Vector3 u = Vector3.Cross(f, r);
 			float trace = r.x + u.y + f.z;
