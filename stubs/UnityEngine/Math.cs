@@ -17,7 +17,7 @@ namespace UnityEngine
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).x * (a - b).x + (a - b).y * (a - b).y < 1e-10f; }
+		public static bool operator ==(Vector2 a, Vector2 b) { return ((Vector3)(a - b)).sqrMagnitude < 1e-10f; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
@@ -172,10 +172,8 @@ namespace UnityEngine
 		{
 			t = Mathf.Clamp01(t);
 			float sign = Dot(a, b) < 0f ? -1f : 1f;
-			Quaternion r = new Quaternion(a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t,
-				a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t);
-			float m = (float)Math.Sqrt(Dot(r, r));
-			return new Quaternion(r.x / m, r.y / m, r.z / m, r.w / m);
+			return Normalize(new Quaternion(a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t,
+				a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t));
 		}
 
 		/// <summary>The shortest turn that takes direction from onto direction to.</summary>
@@ -190,7 +188,11 @@ namespace UnityEngine
 				return AngleAxis(180f, axis);
 			}
 			Vector3 c = Vector3.Cross(f, t);
-			Quaternion q = new Quaternion(c.x, c.y, c.z, 1f + dot);
+			return Normalize(new Quaternion(c.x, c.y, c.z, 1f + dot));
+		}
+
+		static Quaternion Normalize(Quaternion q)
+		{
 			float m = (float)Math.Sqrt(Dot(q, q));
 			return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
