@@ -177,10 +177,11 @@ public class JobTests
 		Run.Near(-0.042f, Run.Bone(host, "Face").GetComponent<MeshFilter>().mesh.vertices[2].y, 1e-6f);
 		Run.Near(0f, Run.Bone(host, "R Finger12").localEulerAngles.z);
 
-		// 2.5 s in: the second sign's fist, torso turn shared with the spine, orientation and the lower body.
+		// 2.5 s in: the second sign's fist, torso turn shared with the spine, breathing, orientation and the lower body.
 		Run.Frames(host, 54);
 		Run.Near(290f, Run.Bone(host, "R Finger12").localEulerAngles.z);
 		Run.Near(15f, Run.Bone(host, "Torso").eulerAngles.y);
+		Run.Near(0.15f + 0.002f * Mathf.PingPong(Time.time, 1.4f) / 1.4f, Run.Bone(host, "Torso").localPosition.y, 1e-6f);
 		Run.Near(7.5f, Run.Bone(host, "BipTguy5 Spine").localEulerAngles.y);
 		OrientationManager orientation = host.avatar.GetComponent<OrientationManager>();
 		Assert.Equal(new[] { 0.5f, -0.3f }, new[] { orientation.column, orientation.neck });
