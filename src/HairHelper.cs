@@ -60,9 +60,8 @@ public class HairHelper : MonoBehaviour {
 	
 	public void UpdateHelper () {
 		float currentDistance = Vector3.Distance(helper.position, transform.position);
-		if(currentDistance < maxDistance) {
-			// Distance minus max is negative here, so MoveTowards moves the helper away from the
-			// bone.
+		if(currentDistance > maxDistance) {
+			// Pulls the helper back toward the bone, to the maximum distance.
 			helper.position = Vector3.MoveTowards(helper.position,
 				transform.position, currentDistance-maxDistance);
 		}
@@ -71,9 +70,9 @@ public class HairHelper : MonoBehaviour {
 			helperTargetPosition,
 			helperSpeed);
 		RaycastHit hit;
-		// 12 is used as the layer mask, so only those layers block the hair. On a hit, the helper
-		// stops just short of the contact and drifts upward.
-		if(Physics.Linecast(helper.position, target, out hit, 12))
+		// Only layer 12 blocks the hair. On a hit, the helper stops just short of the contact and
+		// drifts upward.
+		if(Physics.Linecast(helper.position, target, out hit, 1 << 12))
 			helper.position = Vector3.MoveTowards(hit.point, helper.position, 0.01f)
 				+ Vector3.up * 3 * Time.deltaTime;
 		else

@@ -48,7 +48,7 @@ public class HandShapeListDownloader : MonoBehaviour {
     private void ProcessData() {
         HandShapeList handShapeList = this.GetComponent<HandShapeList>();
         HandShapeListDownloader.DoProcessData(this.fingerPoses, this.handshapes, handShapeList);
-        handShapeList.lastUpdate = System.DateTime.Now.ToString("dd/MM/yyyy hh:mm");
+        handShapeList.lastUpdate = System.DateTime.Now.ToString("dd/MM/yyyy HH:mm");
     }
 
     private static FingerDef XmlToFinger(XmlNode node, out int finger) {

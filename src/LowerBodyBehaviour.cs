@@ -87,8 +87,9 @@ public class LowerBodyBehaviour : MonoBehaviour {
 		for(int ix = 0; ix < watchedBones.Length; ix++)
 		{
 			// Copies the local rotations of the animated bones onto the driven skeleton, index for
-			// index.
-			targetBones[ix].localRotation = watchedBones[ix].localRotation;
+			// index; a bone not found at setup is skipped.
+			if(targetBones[ix] != null)
+				targetBones[ix].localRotation = watchedBones[ix].localRotation;
 		}
 		targetPelvisBone.localPosition = pelvisBone.localPosition;
 	

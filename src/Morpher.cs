@@ -79,14 +79,17 @@ public class Morpher : MonoBehaviour {
 		}
 		
 		int baseVertexCount = SourceMesh.vertexCount;
-		// A missing target or a vertex count mismatch stops setup with a log message.
+		// A missing target or a vertex count mismatch stops setup with a log message and disables
+		// the morpher, so Update never loads the targets.
 		foreach(MorphUnit morph in MorphTargets) {
 			if(morph.Target==null) {
 				Debug.Log(morph.Name+" has not been assigned.");
+				enabled = false;
 				return;
 			}
 			if(morph.Target.vertexCount!=baseVertexCount) {
 				Debug.Log (morph.Name+" has a different ammount of vertices than the basis");
+				enabled = false;
 				return;
 			}
 		}
@@ -103,7 +106,7 @@ public class Morpher : MonoBehaviour {
 		if(ReadyToRun) {
 			bool somethingChanged = false;
 			foreach(MorphUnit morph in MorphTargets) {
-				somethingChanged = somethingChanged || morph.hasChanged();
+				somethingChanged = morph.hasChanged() || somethingChanged;
 			}
 			
 			if(somethingChanged) CalculateMorph();

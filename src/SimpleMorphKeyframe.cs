@@ -85,7 +85,7 @@ public class SimpleMorphKeyframe : SimpleKeyframe {
 	public override SimpleKeyframe Copy (float from, float to)
 	{
 		return new SimpleMorphKeyframe() { startTime = from, endTime = to, tween = this.tween, mouth = this.mouth,
-											eye = this.eye, morphs = new Dictionary<string, float>(this.morphs)};
+											eye = this.eye, isBlend = this.isBlend, morphs = new Dictionary<string, float>(this.morphs)};
 	}
 
 }

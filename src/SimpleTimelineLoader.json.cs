@@ -320,7 +320,7 @@ public class SimpleTimelineLoader
 			// Each chunk gets time in proportion to its non-space character count. Example:
 			// lastTime 10, startTime 0.25 and a chunk of 3 out of 12 characters gives 3/12 × 9.5 =
 			// 2.375 s. An all-space subtitle makes totalSignCount zero.
-			var duration = sign / totalSignCount * (timelines.lastTime - startTime * 2);
+			var duration = sign / totalSignCount * (timelines.lastTime - .25f - startTime);
 
 			subtitleTimeline.Add(new SimpleSubtitleKeyframe(){startTime = time, subtitle = w});
 			time += duration;
@@ -365,8 +365,7 @@ public class SimpleTimelineLoader
 
 	/// <summary>
 	/// Widens or narrows both hands' last keyframes along x by the fraction x, and moves the curve
-	/// control point below the position by the fraction y. The right hand also uses the left hand's
-	/// y for this.
+	/// control point below the position by the fraction y of its height.
 	/// </summary>
 	private static void OffsetDatilologia(float x, float y)
 	{
@@ -382,7 +381,7 @@ public class SimpleTimelineLoader
 		if(!rightKeyframe.isNeutral)
 		{
 			rightKeyframe.position.x += rightKeyframe.position.x * x;
-			rightKeyframe.controlPoint = rightKeyframe.position + Vector3.down * leftKeyframe.position.y * y;
+			rightKeyframe.controlPoint = rightKeyframe.position + Vector3.down * rightKeyframe.position.y * y;
 		}
 	}
 
@@ -621,9 +620,8 @@ public class SimpleTimelineLoader
 
 	private static float TextToFloat(string text)
 	{
-		// float.Parse follows the current culture, so under a culture that uses ',' as its decimal
-		// separator the values in this data format will not parse.
-		return float.Parse(text);
+		// The data format uses '.' as its decimal separator on any device culture.
+		return float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	/// <summary>

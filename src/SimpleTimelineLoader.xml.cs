@@ -86,7 +86,7 @@ public class SimpleTimelineLoaderXML
 			if(xmlSign.Attributes["state"] != null && xmlSign.Attributes["state_intensity"] != null)
 			{
 				state = xmlSign.Attributes["state"].Value;
-				state_intensity = float.Parse(xmlSign.Attributes["state_intensity"].Value);
+				state_intensity = xmlSign.Attributes["state_intensity"].AsFloat();
 			}
 			else
 			{
@@ -306,7 +306,7 @@ public class SimpleTimelineLoaderXML
 			{
 				var w2 = w.Replace(" ", string.Empty);
 				var sign = w2.Length;
-				var duration = sign / totalSignCount * (timelines.lastTime - startTime * 2);
+				var duration = sign / totalSignCount * (timelines.lastTime - .25f - startTime);
 
 				subtitleTimeline.Add(new SimpleSubtitleKeyframe(){startTime = time, subtitle = w});
 				time += duration;
@@ -522,7 +522,7 @@ public class SimpleTimelineLoaderXML
 
 	/// <summary>
 	/// Scales both hands' last keyframes along x and lowers the control point by a fraction of the
-	/// height. The right hand uses the left hand's y for this.
+	/// height.
 	/// </summary>
 	private static void OffsetDatilologia(float x, float y)
 	{
@@ -538,7 +538,7 @@ public class SimpleTimelineLoaderXML
 		if(!rightKeyframe.isNeutral)
 		{
 			rightKeyframe.position.x += rightKeyframe.position.x * x;
-			rightKeyframe.controlPoint = rightKeyframe.position + Vector3.down * leftKeyframe.position.y * y;
+			rightKeyframe.controlPoint = rightKeyframe.position + Vector3.down * rightKeyframe.position.y * y;
 		}
 	}
 }

@@ -95,9 +95,11 @@ public class VideoSubtitleManager
 			}
 		}
 
-		// Hands the turn to the call whose offset is myOffset plus delta.
+		// Hands the turn to the call whose offset is myOffset plus delta; completion fires once the
+		// offset set by SetLastOffset is reached.
 		currentOffset += delta;
-		onCompleteMethod();
+		if(currentOffset == LastOffset)
+			onCompleteMethod();
 	}
 
 	class VideoSubtitleItem
