@@ -151,6 +151,13 @@ public class JobTests
 
 		Run.Send(host, "SetStates [{\"name\":\"Surpreso\",\"duration\":1,\"children\":[]}]");
 		Assert.Equal(new[] { "surpreso" }, host.jalralor.GetComponent<StateController>().dictionary.Keys);
+
+		// A face with a missing morph target loads none of its targets.
+		GameObject broken = PlaceholderAvatar.Build();
+		broken.GetComponent<Morpher>().MorphTargets[2].Target = null;
+		broken.SetActive(true);
+		Run.Frames(host, 3);
+		Assert.Equal(0f, broken.GetComponent<Morpher>().GetProgress());
 	}
 
 	[Fact]
@@ -165,7 +172,10 @@ public class JobTests
 		pelvis.localRotation = Quaternion.Euler(0f, 20f, 0f);
 		LowerBodyBehaviour copy = lowerBody.AddComponent<LowerBodyBehaviour>();
 		copy.pelvisBone = pelvis;
-		copy.watchedBones = new[] { pelvis };
+		// A watched bone that the avatar lacks is skipped.
+		Transform tail = new GameObject("Tail").transform;
+		tail.parent = pelvis;
+		copy.watchedBones = new[] { tail, pelvis };
 		Run.Until(host, () => host.activity.ready && !host.Busy);
 
 		// 0.7 s in: the first sign's arm, face and hand shape.
@@ -188,6 +198,7 @@ public class JobTests
 		Assert.Equal(0.5f, animator.GetFloat("Orientation"));
 		Run.Near(new Vector3(0f, 0.9f, 0.05f), Run.Bone(host, "Pelvis").localPosition);
 		Run.Near(20f, Run.Bone(host, "Pelvis").localEulerAngles.y);
+		Assert.Same(host.avatar.GetComponent<BonesSetup>().maoDireita.controller.parent, Run.Bone(host, "R Target").parent);
 		Run.Idle(host);
 	}
 
@@ -198,6 +209,7 @@ public class JobTests
 		Transform torso = Run.Bone(host, "Torso");
 		BreathControl breath = host.avatar.AddComponent<BreathControl>();
 		breath.breathOffset = new Vector3(0f, 0.01f, 0f);
+		breath.breathRotation = new Vector3(0f, 4f, 0f);
 		Transform hair = new GameObject("Hair").transform;
 		hair.parent = Run.Bone(host, "Head");
 		hair.localPosition = new Vector3(0f, 0.1f, -0.05f);
@@ -217,9 +229,14 @@ public class JobTests
 		Run.Frames(host, 40);
 		Assert.False(breath.active);
 		Run.Near(new Vector3(0f, 0.15f, 0f), torso.localPosition, 1e-6f);
+		Run.Near(Vector3.zero, torso.eulerAngles);
 
 		Assert.True(Vector3.Dot(hair.forward, Vector3.down) > 0.99f);
 		Assert.True(Vector3.Dot(tip.forward, Vector3.down) > 0.99f);
+		// Moved aside, the hair's helper follows halfway at once.
+		hair.position += new Vector3(0.5f, 0f, 0f);
+		host.Frame();
+		Run.Near(new Vector3(-0.25f, -1f, 0f).normalized, hair.forward);
 	}
 
 	[Fact]
@@ -265,17 +282,23 @@ public class JobTests
 		SimpleJalralorTimelines timelines = new SimpleJalralorTimelines(host.avatar.GetComponent<BonesSetup>(),
 			host.avatar.GetComponent<Morpher>(), host.jalralor.GetComponent<StateController>(), s => { });
 		int done = 0;
-		VideoSubtitleManager.Prepare(() => done++, "YOUR_AES_PASSPHRASE");
-		host.jalralor.GetComponent<JalralorMobile>().StartCoroutine(
-			VideoSubtitleManager.Process(Run.Data("tests/data/subtitles.json"), timelines, 0, 1));
-		Run.Until(host, () => done == 1);
+		JalralorMobile mobile = host.jalralor.GetComponent<JalralorMobile>();
+		// Two chunks, the second one empty; done is reported once, when the last offset is reached.
+		Run.InBrazil(() =>
+		{
+			VideoSubtitleManager.Prepare(() => done++, "YOUR_AES_PASSPHRASE");
+			VideoSubtitleManager.SetLastOffset(2);
+			mobile.StartCoroutine(VideoSubtitleManager.Process(Run.Data("tests/data/subtitles.json"), timelines, 0, 1));
+			mobile.StartCoroutine(VideoSubtitleManager.Process("[]", timelines, 1, 1));
+			Run.Idle(host);
+		});
+		Assert.Equal(1, done);
 
 		Run.Near(5f, timelines.lastTime);
 		Assert.Equal("bom dia", ((SimpleSubtitleKeyframe)timelines.subtitle.GetLastKeyFrame(2f)).subtitle);
 		Assert.Equal("oi", ((SimpleSubtitleKeyframe)timelines.subtitle.GetLastKeyFrame(4.5f)).subtitle);
-		VideoSubtitleManager.SetLastOffset(3);
-		Assert.Equal(new[] { 1, 3 }, new[] { done, VideoSubtitleManager.LastOffset });
-		VideoSubtitleManager.SetLastOffset(1);
+		Run.Near(new Vector3(0.25f, 1.45f, 0.25f), ((SimpleTransformKeyframe)timelines.rightHand.hand.GetLastKeyFrame(2f)).position);
+		VideoSubtitleManager.SetLastOffset(2);
 		Assert.Equal(2, done);
 	}
 

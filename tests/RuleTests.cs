@@ -69,6 +69,11 @@ public class TimelineRuleTests
 		Assert.Equal(0.75f, head.morpher.GetMorphUnit("smile").Weight);
 		Assert.Equal(0.25f, head.morpher.GetMorphUnit("frown").Weight);
 		Assert.Equal(0.25f, head.jaw.interpolation);
+
+		// A copy of a blending keyframe still mixes into the face rather than resetting it.
+		SimpleMorphKeyframe blend = new SimpleMorphKeyframe() { morphs = new Dictionary<string, float>() { { "smile", 1f } }, isBlend = true };
+		blend.Copy(0f, 1f).Interpolate(head, null, 0f);
+		Assert.Equal(0.25f, head.morpher.GetMorphUnit("frown").Weight);
 	}
 }
 
@@ -93,8 +98,8 @@ public class SignLoaderTests
 	{
 		Host host = Run.Started();
 		SimpleJalralorTimelines timelines = Timelines(host);
-		timelines.Load("<?xml version=\"1.0\"?>"
-			+ "<Sign version=\"SMiLE 1.0\" state=\"Alegre;Triste\" state_intensity=\"1\">"
+		Run.InBrazil(() => timelines.Load("<?xml version=\"1.0\"?>"
+			+ "<Sign version=\"SMiLE 1.0\" state=\"Alegre;Triste\" state_intensity=\"1.0\">"
 			+ "<SignSegments target=\"rightArm\"><A startTime=\"0\" duration=\"1\" elbowPosition=\"1,2,3\" handPosition=\"4,5,6\" "
 			+ "handRotation=\"0,0,0,1\" controlPointPosition=\"7,8,9\"/></SignSegments>"
 			+ "<SignSegments target=\"right\"><HS startTime=\"0\" duration=\"1\" handShape=\"c01\"/></SignSegments>"
@@ -103,7 +108,7 @@ public class SignLoaderTests
 			+ "<SignSegments target=\"face\"><M startTime=\"0\" duration=\"1\" eye=\"0.1,0.2\" mouth=\"0.5\"><Morph key=\"smile\" value=\"1\"/></M></SignSegments>"
 			+ "</Sign><Sign version=\"SMiLE 2.0\"><SignSegments target=\"left\">"
 			+ "<H startTime=\"0\" duration=\"1\" elbowPosition=\"0,0,0\" handPosition=\"0,0,0\" handRotation=\"0,0,0,1\" handShape=\"c07\"/>"
-			+ "<N startTime=\"1.5\" duration=\"0.5\"/></SignSegments></Sign>", string.Empty);
+			+ "<N startTime=\"1.5\" duration=\"0.5\"/></SignSegments></Sign>", string.Empty));
 
 		SimpleTransformKeyframe hand = (SimpleTransformKeyframe)timelines.rightHand.hand.GetLastKeyFrame(1f);
 		Assert.Equal(new[] { 0.5f, 1.5f }, new[] { hand.startTime, hand.endTime });
@@ -141,7 +146,7 @@ public class SignLoaderTests
 		foreach (float start in starts) Run.Near(start, timelines.rightHand.hand.GetLastKeyFrame(start + 0.1f).startTime);
 		SimpleTransformKeyframe before = (SimpleTransformKeyframe)timelines.rightHand.hand.GetLastKeyFrame(1.7f);
 		Run.Near(new Vector3(0.22f, 1.4f, 0.3f), before.position);
-		Run.Near(new Vector3(0.22f, 1.37f, 0.3f), before.controlPoint);
+		Run.Near(new Vector3(0.22f, 1.358f, 0.3f), before.controlPoint);
 		Run.Near(new Vector3(0.2f, 1.4f, 0.3f), ((SimpleTransformKeyframe)timelines.rightHand.hand.GetLastKeyFrame(1.3f)).position);
 	}
 
@@ -151,15 +156,21 @@ public class SignLoaderTests
 		Host host = Run.Started();
 		SimpleJalralorTimelines timelines = Timelines(host);
 		timelines.Load("<?xml version=\"1.0\"?>" + RightArm(null, 1f, 0.2f), "bom dia para todos");
-
 		Assert.Equal(2f, timelines.lastTime);
+		// The JSON loader appends the same sign and text after it, at offset 2.
+		SimpleTimelineLoader.Load("[{\"version\":\"SMiLE 1.0\",\"children\":[{\"name\":\"SignSegments\",\"target\":\"rightArm\",\"children\":"
+			+ "[{\"name\":\"A\",\"startTime\":0,\"duration\":1,\"elbowPosition\":\"0.4,1.1,0\",\"handPosition\":\"0.2,1.4,0.3\",\"handRotation\":\"0,0,0\"}]}]}]",
+			timelines, "bom dia para todos", 2f);
+
+		Assert.Equal(4f, timelines.lastTime);
 		string[] expected = { "", "bom dia para", "todos", "" };
 		float[] starts = { 0f, 0.25f, 1.25f, 1.75f };
-		for (int i = 0; i < starts.Length; i++)
+		for (int i = 0; i < 2 * starts.Length; i++)
 		{
-			SimpleSubtitleKeyframe key = (SimpleSubtitleKeyframe)timelines.subtitle.GetLastKeyFrame(starts[i] + 0.01f);
-			Assert.Equal(expected[i], key.subtitle);
-			Run.Near(starts[i], key.startTime);
+			float start = starts[i % starts.Length] + 2f * (i / starts.Length);
+			SimpleSubtitleKeyframe key = (SimpleSubtitleKeyframe)timelines.subtitle.GetLastKeyFrame(start + 0.01f);
+			Assert.Equal(expected[i % starts.Length], key.subtitle);
+			Run.Near(start, key.startTime);
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -48,6 +49,15 @@ static class Run
 	public static void Frames(Host host, int count)
 	{
 		for (int i = 0; i < count; i++) host.Frame();
+	}
+
+	/// <summary>Runs the action as on a device in Brazil, whose culture writes decimals with ','.</summary>
+	public static void InBrazil(Action action)
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+		try { action(); }
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	public static Transform Bone(Host host, string name) { return host.avatar.transform.FindDeepChild(name); }
