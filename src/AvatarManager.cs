@@ -64,10 +64,7 @@ public class AvatarManager : MonoBehaviour
         GameObject gameObject = null;
         try
         {
-            if (gameObject == null)
-            {
-                gameObject = UnityEngine.Object.Instantiate(this.prefab) as GameObject;
-            }
+            gameObject = UnityEngine.Object.Instantiate(this.prefab) as GameObject;
             this.setup = gameObject.GetComponent<BonesSetup>();
             this.morpher = gameObject.GetComponent<Morpher>();
             this.orientation = gameObject.GetComponent<OrientationManager>();

@@ -82,7 +82,7 @@ public class CursorManager : MonoBehaviour {
 	public static Vector3 MousePosition {
 		get {
 			if (Input.touchCount == 1) {
-				return (Vector3)Input.touches[0].position;
+				return Input.touches[0].position;
 			}
 			return Vector3.zero;
 		}

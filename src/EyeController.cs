@@ -55,8 +55,7 @@ public class EyeController : MonoBehaviour {
 	void Update () {
 		if(isDummy) return;
 
-		float maxHeadAngle = 0;
-		maxHeadAngle = 30f;
+		float maxHeadAngle = 30f;
 		
 		// orientation.y of 1 with no offset tilts the eyes 30 degrees.
 		float updownAngle = maxHeadAngle*(orientation.y - eyeYOffset);

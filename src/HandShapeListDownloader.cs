@@ -73,8 +73,7 @@ public class HandShapeListDownloader : MonoBehaviour {
 
     private static Vector3 TextToVector3(string text) {
         string[] parts = text.Split(new char[] { ',' });
-        Vector3 position = new Vector3(TextToFloat(parts[0]), TextToFloat(parts[1]), TextToFloat(parts[2]));
-        return position;
+        return new Vector3(TextToFloat(parts[0]), TextToFloat(parts[1]), TextToFloat(parts[2]));
     }
 
     private static float TextToFloat(string text) {
@@ -89,7 +88,7 @@ public class HandShapeListDownloader : MonoBehaviour {
         foreach (XmlNode node in xmlDoc.DocumentElement.ChildNodes) {
             HandShapeDef def = new HandShapeDef();
             int finger = -1;
-            int id = int.Parse(node.Attributes["id"].Value.ToString());
+            int id = int.Parse(node.Attributes["id"].Value);
             foreach (XmlNode subNode in node.ChildNodes) {
                 FingerDef fDef = XmlToFinger(subNode, out finger);
                 if (finger == 0) def.thumb = fDef;

@@ -71,12 +71,8 @@ public class LowerBodyBehaviour : MonoBehaviour {
 		{
 			foreach(newIkLimbCs ik in iks)
 			{
-			    Transform ikTargetTransform = ik.target;
-
-				Transform _toTargetPelvisBone = targetPelvisBone;
-				ik.elbowTarget.parent = _toTargetPelvisBone;
-				ikTargetTransform.parent = _toTargetPelvisBone;
-
+				ik.elbowTarget.parent = targetPelvisBone;
+				ik.target.parent = targetPelvisBone;
 			}
 		}
 
@@ -96,12 +92,8 @@ public class LowerBodyBehaviour : MonoBehaviour {
 		// Gives the IK targets back to the IK object's parent after the pose has been copied.
 		foreach(newIkLimbCs ik in iks)
 		{
-			var ikTargetTransform = ik.target;
-
-			var parentTransform = ik.transform.parent;
-			ik.elbowTarget.parent = parentTransform;
-			ikTargetTransform.parent = parentTransform;
-           
+			ik.elbowTarget.parent = ik.transform.parent;
+			ik.target.parent = ik.transform.parent;
 		}
 
 

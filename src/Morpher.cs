@@ -57,7 +57,6 @@ public class Morpher : MonoBehaviour {
 			if(MorphTargets==null) return;
 			foreach(MorphUnit mu in MorphTargets){
 				mu.Target = null;
-				continue;
 			}
 			return;
 		}

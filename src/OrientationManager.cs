@@ -68,8 +68,6 @@ public class OrientationManager : MonoBehaviour {
 		column = Mathf.Clamp(column, -1, 1);
 		neck = Mathf.Clamp(neck, -1, 1);
 		
-		Quaternion neck_back = neck_bone.rotation;
-		neck_bone.rotation = neck_back;
 		Rotate (neck_bone, neck, 1);
 	}
 	

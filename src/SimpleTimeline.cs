@@ -68,7 +68,7 @@ public class SimpleTimeline {
 		SimpleKeyframe keyFrame = neutral.Copy(startTime, endTime);
         keyFrame.isNeutral = true;
         keyFrame.tween = tween;
-        Add(keyFrame); ;
+        Add(keyFrame);
 	}
     public SimpleKeyframe LastKeyFrame() {
         return lastKeyframe;

@@ -58,8 +58,7 @@ public class SimpleTimelineLoader
 		_timelines = timelines;
 
 		var children = JSON.Parse(json).AsArray;
-		float startTime = 0;
-		startTime = offset;
+		float startTime = offset;
 		torso.AddNeutral(offset);
 		neck.AddNeutral(offset);
 		leftHand.elbow.AddNeutral(offset);
@@ -228,7 +227,7 @@ public class SimpleTimelineLoader
 			}
 			else
 			{
-				var states = state.Split((';'));
+				var states = state.Split(';');
 
 				// Each additional state lowers the shared intensity by 0.2. Example: intensity 1
 				// with "a;b" gives 0.8 to both. A repeated state name throws on Dictionary.Add.
@@ -587,17 +586,13 @@ public class SimpleTimelineLoader
 	private static Vector2 TextToVector2(string text)
 	{
 		var split = text.Split(',');
-		var v2 = new Vector2(TextToFloat(split[0]), TextToFloat(split[1]));
-
-		return v2;
+		return new Vector2(TextToFloat(split[0]), TextToFloat(split[1]));
 	}
 
 	private static Vector3 TextToVector3(string text)
 	{
 		var split = text.Split(',');
-		var v3 = new Vector3(TextToFloat(split[0]), TextToFloat(split[1]), TextToFloat(split[2]));
-
-		return v3;
+		return new Vector3(TextToFloat(split[0]), TextToFloat(split[1]), TextToFloat(split[2]));
 	}
 
 	/// <summary>

@@ -218,7 +218,7 @@ public class SimpleTimelineLoaderXML
 			}
 			else
 			{
-				var states = state.Split((';'));
+				var states = state.Split(';');
 
 				// Each extra state lowers the shared intensity by 0.2. Example: 1.0 with three
 				// states gives 0.6 for each.
