@@ -76,8 +76,8 @@ public class SimpleTimelineLoaderXML
 		subtitleTimeline.AddNeutral(offset);
 		orientation.AddNeutral(offset);
 
-		// Same 0.5 s gap as SignInterval in the JSON loader.
-		offset += .5f;
+		// Leaves SignInterval seconds for the move from the opening neutral pose to the first sign.
+		offset += SimpleJalralorTimelines.SignInterval;
 		foreach(XmlNode xmlSign in xml.DocumentElement.ChildNodes)
 		{
 			// Every sign element must have a version attribute, or this throws.
@@ -210,7 +210,7 @@ public class SimpleTimelineLoaderXML
 				neck.LastTime,
 				leftHand.LastTime, rightHand.LastTime});
 
-			offset = endTime + .5f;
+			offset = endTime + SimpleJalralorTimelines.SignInterval;
 
 			if(string.IsNullOrEmpty(state))
 			{
@@ -222,7 +222,7 @@ public class SimpleTimelineLoaderXML
 
 				// Each extra state lowers the shared intensity by 0.2. Example: 1.0 with three
 				// states gives 0.6 for each.
-				state_intensity -= (states.Length - 1) * 0.2f;
+				state_intensity -= (states.Length - 1) * SimpleTimelineLoader.DATILOLOGIA_TRANSITION;
 
 				var keyframe = new SimpleStateKeyframe()
 				{
