@@ -119,9 +119,9 @@ public class BonesSetup : MonoBehaviour
 		// Torso must be assigned here, or AddComponent throws before the shoulder adjustment runs.
 		if(autoAddTorsoPropagationHelpers) {
 			TorsoRotationPropagation torsoRP = Torso.gameObject.AddComponent<TorsoRotationPropagation>();
-			Transform CC_Base = transform.FindChild("BipTguy5 Spine");
+			Transform spine = transform.FindChild("BipTguy5 Spine");
 			// Two propagation levels when the spine child is found, otherwise one.
-			torsoRP.levels = (CC_Base==null)?1:2;
+			torsoRP.levels = (spine==null)?1:2;
 			torsoRP.invertAngle = false;
 			torsoRP.targetAxis = TorsoRotationPropagation.AxisList.y;
 		}

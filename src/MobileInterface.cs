@@ -71,8 +71,8 @@ public class MobileInterface : MonoBehaviour {
             HandShapeListDownloader.DoProcessData(_fingerPoses, _handshapes, handShapeList);
         }
     }
-    public void SetHandShapes(string handspahes) {
-        this._handshapes = handspahes;
+    public void SetHandShapes(string handShapes) {
+        this._handshapes = handShapes;
         if (!string.IsNullOrEmpty(_fingerPoses)) {
             HandShapeList handShapeList = UnityEngine.Object.FindObjectOfType<HandShapeList>();
             HandShapeListDownloader.DoProcessData(_fingerPoses, _handshapes, handShapeList);

@@ -23,18 +23,18 @@ public class OrientationManager : MonoBehaviour {
 	
 	public bool Ommit = false;
 
-	protected BonesSetup g;
+	protected BonesSetup setup;
 	void Start () {
 		// Held off until the torso propagation component exists; it may be added by
 		// BonesSetup.Start, which can run after this.
 		Ommit = true;
-		g = gameObject.GetComponent<BonesSetup>();
-		neck_bone = CreateParentBone(g.Neck);
-		torsoRotation = g.Torso.rotation;
+		setup = gameObject.GetComponent<BonesSetup>();
+		neck_bone = CreateParentBone(setup.Neck);
+		torsoRotation = setup.Torso.rotation;
 		GetItens();
 	}
 	protected void GetItens () {
-		torso = g.Torso.GetComponent<TorsoRotationPropagation>();
+		torso = setup.Torso.GetComponent<TorsoRotationPropagation>();
 		if(torso == null) {
 			// Polls every 0.01 s until the component appears.
 			Invoke ("GetItens",0.01f);

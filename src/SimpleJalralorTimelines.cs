@@ -43,16 +43,16 @@ public class SimpleJalralorTimelines {
         rightHand = new SimpleHandTimelines(bodyDef.maoDireita);
         EyeController eyeController = morpher.GetComponent<EyeController>();
         JawManager jawManager = morpher.GetComponent<JawManager>();
-        Dictionary<string, float> dic = new Dictionary<string, float>();
+        Dictionary<string, float> weights = new Dictionary<string, float>();
         foreach (Morpher.MorphUnit unit in morpher.MorphTargets) {
             if (unit.Weight > 0) {
-                dic.Add(unit.Name, unit.Weight);
+                weights.Add(unit.Name, unit.Weight);
             }
         }
         SimpleMorphKeyframe startKey = new SimpleMorphKeyframe() {
             eye = eyeController.orientation,
             mouth = jawManager.interpolation,
-            morphs = new Dictionary<string, float>(dic)
+            morphs = new Dictionary<string, float>(weights)
         };
         HeadSetDef headDef = new HeadSetDef() {
             eye = eyeController,
@@ -62,13 +62,13 @@ public class SimpleJalralorTimelines {
 
         morph = new SimpleTimeline(headDef, startKey);
 
-        Dictionary<string, float> dic2 = new Dictionary<string, float>();
+        Dictionary<string, float> intensities = new Dictionary<string, float>();
         foreach (KeyValuePair<string, State> pair in stateController.dictionary) {
-            dic2.Add(pair.Key, 0);
+            intensities.Add(pair.Key, 0);
         }
 
         SimpleStateKeyframe key = new SimpleStateKeyframe() {
-            states = dic2
+            states = intensities
         };
 
         state = new SimpleTimeline(stateController, key);

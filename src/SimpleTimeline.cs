@@ -102,9 +102,9 @@ public class SimpleTimeline {
 		{
 			if(map.ContainsKey(key))
 			{
-				var lastKey = map[key].Where(o => o.startTime > time).FirstOrDefault();
-				if(lastKey != null)
-					return lastKey;
+				var nextKey = map[key].Where(o => o.startTime > time).FirstOrDefault();
+				if(nextKey != null)
+					return nextKey;
 			}
 			key++;
 		}while(key <= last);
