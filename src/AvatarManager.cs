@@ -61,13 +61,12 @@ public class AvatarManager : MonoBehaviour
 
     public void DoStart()
     {
-        GameObject gameObject = null;
         try
         {
-            gameObject = UnityEngine.Object.Instantiate(this.prefab) as GameObject;
-            this.setup = gameObject.GetComponent<BonesSetup>();
-            this.morpher = gameObject.GetComponent<Morpher>();
-            this.orientation = gameObject.GetComponent<OrientationManager>();
+            GameObject avatar = UnityEngine.Object.Instantiate(this.prefab) as GameObject;
+            this.setup = avatar.GetComponent<BonesSetup>();
+            this.morpher = avatar.GetComponent<Morpher>();
+            this.orientation = avatar.GetComponent<OrientationManager>();
             if (this.setup == null || this.morpher == null)
             {
                 UnityEngine.Debug.LogError((this.setup == null) ? "Setup is null" : "Morpher is null");

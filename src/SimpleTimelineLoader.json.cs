@@ -314,8 +314,7 @@ public class SimpleTimelineLoader
 
 		foreach(var w in words)
 		{
-			var w2 = w.Replace(" ", string.Empty);
-			var sign = w2.Length;
+			var sign = w.Replace(" ", string.Empty).Length;
 			// Each chunk gets time in proportion to its non-space character count. Example:
 			// lastTime 10, startTime 0.25 and a chunk of 3 out of 12 characters gives 3/12 × 9.5 =
 			// 2.375 s. An all-space subtitle makes totalSignCount zero.

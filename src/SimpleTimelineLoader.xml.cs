@@ -304,8 +304,7 @@ public class SimpleTimelineLoaderXML
 
 			foreach(var w in words)
 			{
-				var w2 = w.Replace(" ", string.Empty);
-				var sign = w2.Length;
+				var sign = w.Replace(" ", string.Empty).Length;
 				var duration = sign / totalSignCount * (timelines.lastTime - .25f - startTime);
 
 				subtitleTimeline.Add(new SimpleSubtitleKeyframe(){startTime = time, subtitle = w});
